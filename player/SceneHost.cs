@@ -187,9 +187,10 @@ public class SceneHost
     public List<GameObject> CircleLetters()
     {
         List<GameObject> letters = new List<GameObject>();
-        for (int i = 0; GameObject.Find("t_" + i) != null; i++)
+        GameObject letter;
+        while ((letter = GameObject.Find("t_" + letters.Count)) != null)
         {
-            letters.Add(GameObject.Find("t_" + i));
+            letters.Add(letter);
         }
         return letters;
     }
