@@ -102,10 +102,9 @@ public class SceneHost
         for (int i = 0; i < Math.Round(seconds / Engine.FrameTime); i++)
         {
             Engine.Frame();
-            foreach (SpriteRenderer sr in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>())
+            foreach (GameObject go in Named(scene.bgAlertPrefab).Concat(Named(scene.txtShowPrefab)))
             {
-                GameObject go = sr.gameObject;
-                if ((go.name == scene.bgAlertPrefab.name + "(Clone)" || go.name == scene.txtShowPrefab.name + "(Clone)") && seen.Add(go))
+                if (seen.Add(go))
                 {
                     texts.Add(go.GetComponentInChildren<TextMeshPro>().text);
                 }
