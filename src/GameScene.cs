@@ -365,10 +365,10 @@ public class GameScene : MonoBehaviour
             }
         }
 
-        // bFoundArr has one flag per listed word. CheckResult indexes it by position in wlLst, and
+        // bFoundArr has one flag per word in wlLst. CheckResult indexes it by position in wlLst, and
         // IsDone needs every flag set.
-        bFoundArr = new bool[arrT.Length];
-        for (int i = 0; i < arrT.Length; i++)
+        bFoundArr = new bool[wlLst.Count];
+        for (int i = 0; i < wlLst.Count; i++)
         {
             bFoundArr[i] = false;
         }

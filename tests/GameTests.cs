@@ -136,6 +136,27 @@ public class GameTests
     }
 
     [Fact]
+    public void WordListedOffTheGridDoesNotKeepTheLevelFromEnding()
+    {
+        string dir = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Levels", "Unplaced");
+        Directory.CreateDirectory(dir);
+        File.Copy(Path.Combine(System.AppContext.BaseDirectory, "Resources", Common.DIRS[0], "0.txt"), Path.Combine(dir, "0.txt"), true);
+        File.WriteAllText(Path.Combine(dir, "w.txt"), "STAR,SAT,ART,TAR,RAT");
+        string starter = Common.DIRS[0];
+        Common.DIRS[0] = "Levels/Unplaced/";
+        try
+        {
+            SceneHost host = Open();
+            Play(host, "STAR", "SAT", "ART", "TAR");
+            Assert.True(host.face.canvasResult.activeSelf);
+        }
+        finally
+        {
+            Common.DIRS[0] = starter;
+        }
+    }
+
+    [Fact]
     public void ReplayedLevelHidesBonusAndLastLevelUnlocksNothing()
     {
         Common.SetInt(Common.KEY_MAX_REACH_ARR[0], 2);
