@@ -1436,6 +1436,7 @@ public class GameScene : MonoBehaviour
     private void CheckResult()
     {
         bool isFound = false;
+        bool isNewWord = false;
 
         for (int i = 0; i < wlLst.Count; i++)
         {
@@ -1446,6 +1447,7 @@ public class GameScene : MonoBehaviour
                 if (!bFoundArr[i])
                 {
                     isFound = true;
+                    isNewWord = true;
                     bFoundArr[i] = true;
 
                     ShowUpTxt();
@@ -1498,9 +1500,9 @@ public class GameScene : MonoBehaviour
 
         StartCoroutine(ResetSpriteToNormal(0.1f));
 
-        // Checked after each release, so the success sequence starts two seconds after the last
-        // word.
-        if(IsDone())
+        // Checked after each release that finds a new word, so the success sequence starts once,
+        // two seconds after the last word.
+        if(isNewWord && IsDone())
         {
             Debug.Log("Done.");
             StartCoroutine(GameSuccess(2));

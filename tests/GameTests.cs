@@ -167,7 +167,11 @@ public class GameTests
         Assert.Equal(2, Coins());
 
         host = Open();
-        Play(host, "PLANET", "PAN", "TEN", "NEAT", "TAPE", "LANE");
+        Play(host, "PLANET", "PAN", "TEN", "NEAT", "TAPE");
+        // A release before the board shows doesn't end the level a second time.
+        host.Drag("LANE");
+        host.Run(1);
+        Play(host, "LANE");
 
         Assert.Equal("STARTER : LEVEL 3", host.face.txtLevel.text);
         Assert.Equal(2, Common.GetInt(Common.KEY_MAX_REACH_ARR[0]));
