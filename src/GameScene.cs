@@ -221,11 +221,11 @@ public class GameScene : MonoBehaviour
 
         int currLevel = Common.GetInt(Common.KEY_CURR_LEVEL);
 
-        string dIr = Common.DIRS[Common.GetInt(Common.KEY_CURR_TYPE)];
+        string dir = Common.DIRS[Common.GetInt(Common.KEY_CURR_TYPE)];
 
         // Each line of the level file is a grid row of comma-separated cells. "0" marks a blocked
         // cell, and anything else is "letter-state".
-        strMatrix = GetLevelInfo(dIr + currLevel, out numRow, out numCol);
+        strMatrix = GetLevelInfo(dir + currLevel, out numRow, out numCol);
 
         valMatrix = new int[numRow, numCol];
 
@@ -304,9 +304,9 @@ public class GameScene : MonoBehaviour
 
         // The matching line of the "w" file holds the level's words separated by commas. The
         // letters of the first word become the letters in the circle.
-        string[] arrT = GetLevelInfo(dIr + "w", currLevel).Split(',');
+        string[] wordArr = GetLevelInfo(dir + "w", currLevel).Split(',');
 
-        myLetters = BreakStrToLetters(arrT[0]);
+        myLetters = BreakStrToLetters(wordArr[0]);
 
 
         MessALst(myLetters, 0.9f);
@@ -347,20 +347,20 @@ public class GameScene : MonoBehaviour
 
         // A word is looked up horizontally first and vertically only if no row matched. Words with
         // no match on the grid are not added to wlLst.
-        for (int i = 0; i < arrT.Length; i++)
+        for (int i = 0; i < wordArr.Length; i++)
         {
-            Debug.Log(arrT[i]);
+            Debug.Log(wordArr[i]);
 
-            List<INDEX> matchLst = MatchHorLst(arrT[i], numRow, numCol);
+            List<INDEX> matchLst = MatchHorLst(wordArr[i], numRow, numCol);
 
             if (matchLst.Count == 0)
             {
-                matchLst = MatchVerLst(arrT[i], numRow, numCol);
+                matchLst = MatchVerLst(wordArr[i], numRow, numCol);
             }
 
             if (matchLst.Count > 0)
             {
-                WL wl = new WL(arrT[i], matchLst);
+                WL wl = new WL(wordArr[i], matchLst);
                 wlLst.Add(wl);
             }
         }
@@ -424,13 +424,13 @@ public class GameScene : MonoBehaviour
                         }
                     }
 
-                    string driStr = "";
+                    string runStr = "";
                     for (int k = l0; k < l1; k++)
                     {
-                        driStr = driStr + strMatrix[i, k];
+                        runStr = runStr + strMatrix[i, k];
                     }
 
-                    if (driStr == str)
+                    if (runStr == str)
                     {
                         for (int k = l0; k < l1; k++)
                         {
@@ -504,13 +504,13 @@ public class GameScene : MonoBehaviour
                         }
                     }
 
-                    string driStr = "";
+                    string runStr = "";
                     for (int k = l0; k < l1; k++)
                     {
-                        driStr = driStr + strMatrix[k, i];
+                        runStr = runStr + strMatrix[k, i];
                     }
 
-                    if (driStr == str)
+                    if (runStr == str)
                     {
                         for (int k = l0; k < l1; k++)
                         {
@@ -560,17 +560,17 @@ public class GameScene : MonoBehaviour
         float topY = 0.98f;
         float botY = 0.56f;
 
-        float hSc = 0.94f * Screen.width;
-        float lWsc = (topY - botY) * Screen.height;
+        float maxW = 0.94f * Screen.width;
+        float bandH = (topY - botY) * Screen.height;
 
         // Cells fill 94% of the width. They are shrunk to fit the band from 56% to 98% of the
         // height only when the rows would overflow it. For example, at 750x1334 with a 5x5 grid:
         // dw = 705/7 ≈ 100.7, and 5 rows (about 504) fit in 560, so dw stays.
-        float dw = (hSc) / n0;
+        float dw = (maxW) / n0;
 
-        if (maxRow * dw > lWsc)
+        if (maxRow * dw > bandH)
         {
-            dw = (lWsc) / n0;
+            dw = (bandH) / n0;
         }
 
         _dw = dw;
@@ -579,7 +579,7 @@ public class GameScene : MonoBehaviour
         float hH = (topY - botY) * Screen.height;
         // Half the unused band height, so the grid is centred vertically. currY starts one cell
         // above, because the loop subtracts dw before placing each row.
-        float beginY = (lWsc - maxRow * dw) / 2;
+        float beginY = (bandH - maxRow * dw) / 2;
         float currY = topY * Screen.height + dw / 2 - beginY;
 
         for (int i = 0; i < maxRow; i++)
@@ -837,16 +837,16 @@ public class GameScene : MonoBehaviour
             lines = maxLL;
         }
 
-        float hSc = 0.96f * Screen.width;
-        float lWsc = (Common.TOP_Y - Common.BOT_Y) * Screen.height;
+        float maxW = 0.96f * Screen.width;
+        float bandH = (Common.TOP_Y - Common.BOT_Y) * Screen.height;
 
         // The cell size comes from the row count, reduced when the widest line would pass 96% of
         // the screen width.
-        float dw = (lWsc) / maxLL;
+        float dw = (bandH) / maxLL;
 
-        if (dw * strMaxL > hSc)
+        if (dw * strMaxL > maxW)
         {
-            dw = (hSc) / strMaxL;
+            dw = (maxW) / strMaxL;
         }
 
         _dw = dw;
@@ -1333,9 +1333,9 @@ public class GameScene : MonoBehaviour
         // The flight time is proportional to the screen distance: 1000 pixels takes 0.4 s. The
         // coin is credited only when the move finishes.
         float d = Vector2.Distance(v0, v1);
-        float dy = d * 0.0004f;
-        Vector2 vVl = GameFace.Inst.coinIcon.transform.position;
-        _myCoin.transform.DOMove(vVl, dy).OnComplete(() =>
+        float flyTime = d * 0.0004f;
+        Vector2 iconPos = GameFace.Inst.coinIcon.transform.position;
+        _myCoin.transform.DOMove(iconPos, flyTime).OnComplete(() =>
         {
             Destroy(_myCoin);
             int coinNum = Common.GetInt(Common.KEY_COIN) + 1;
@@ -1347,7 +1347,7 @@ public class GameScene : MonoBehaviour
 
         float sc1 = 2 * Common.CELL_SCALE * gDW / fillLetterPrefab.GetComponent<SpriteRenderer>().sprite.rect.width;
         // The coin swells to twice the cell scale and returns within the same flight time.
-        var tween0 = _myCoin.transform.DOScale(sc1, dy / 2);
+        var tween0 = _myCoin.transform.DOScale(sc1, flyTime / 2);
         tween0.SetLoops(2, LoopType.Yoyo);
     }
 
