@@ -557,11 +557,8 @@ public class GameScene : MonoBehaviour
             n0 = 7;
         }
 
-        float topY = 0.98f;
-        float botY = 0.56f;
-
         float maxW = 0.94f * Screen.width;
-        float bandH = (topY - botY) * Screen.height;
+        float bandH = (Common.TOP_Y - Common.BOT_Y) * Screen.height;
 
         // Cells fill 94% of the width. They are shrunk to fit the band from 56% to 98% of the
         // height only when the rows would overflow it. For example, at 750x1334 with a 5x5 grid:
@@ -576,11 +573,10 @@ public class GameScene : MonoBehaviour
         _dw = dw;
 
         float beginX = (Screen.width - maxCol * dw) / 2;
-        float hH = (topY - botY) * Screen.height;
         // Half the unused band height, so the grid is centred vertically. currY starts one cell
         // above, because the loop subtracts dw before placing each row.
         float beginY = (bandH - maxRow * dw) / 2;
-        float currY = topY * Screen.height + dw / 2 - beginY;
+        float currY = Common.TOP_Y * Screen.height + dw / 2 - beginY;
 
         for (int i = 0; i < maxRow; i++)
         {
@@ -620,7 +616,7 @@ public class GameScene : MonoBehaviour
 
         for (int i = 0; i < posArr.Length; i++)
         {
-            instArr[i] = InstGO(fillLetterPrefab, posArr[i], 0, "", 0.9f * gFillLetterSc, Common.LETTER_ZORDER);
+            instArr[i] = InstGO(fillLetterPrefab, posArr[i], 0, "", Common.FILL_SCALE * gFillLetterSc, Common.LETTER_ZORDER);
         }
 
         return instArr;
@@ -853,10 +849,8 @@ public class GameScene : MonoBehaviour
 
         float beginX = (Screen.width - strMaxL * dw) / 2;
 
-        float hH = (Common.TOP_Y - Common.BOT_Y) * Screen.height;
-
         // The leftover band height is split into lines+1 equal gaps between and around the rows.
-        float beginY = (hH - dw * lines) / (lines + 1);
+        float beginY = (bandH - dw * lines) / (lines + 1);
 
         float currY = Screen.height * Common.TOP_Y - dw / 2;
 
@@ -1223,7 +1217,6 @@ public class GameScene : MonoBehaviour
 
         if (l > 0)
         {
-            int lI = l - 1;
             lines[l - 1].positionCount = 2;
             lines[l - 1].SetPosition(0, gTouchLetterInsts[iLst[l - 1]].transform.position);
             lines[l - 1].SetPosition(1, currPos);
