@@ -26,7 +26,7 @@ public static class Common
 
     public static readonly string[] alphaStrs = { "A", "B", "C", "D", "E", "F", "G", "H", "I", "J", "K", "L", "M", "N", "O", "P", "Q", "R", "S", "T", "U", "V", "W", "X", "Y", "Z" };
 
-    public static readonly string[] strs = { "Good !", "Great !", "Awesome !", "Excellent !", "Amazing !" };
+    public static readonly string[] praiseStrs = { "Good !", "Great !", "Awesome !", "Excellent !", "Amazing !" };
 
     // The level packs under Resources: "<dir><level>" is a grid, "<dir>w" the words of each level.
     public static readonly string[] DIRS = { "Levels/Starter/" };

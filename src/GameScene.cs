@@ -1388,7 +1388,7 @@ public class GameScene : MonoBehaviour
 
     private void ShowUpTxt()
     {
-        string txt = Common.strs[Common.RndInt(0, Common.strs.Length)];
+        string txt = Common.praiseStrs[Common.RndInt(0, Common.praiseStrs.Length)];
 
         float sc = (0.7f * Screen.width) / txtShowPrefab.GetComponent<SpriteRenderer>().sprite.rect.width;
 

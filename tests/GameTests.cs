@@ -75,7 +75,7 @@ public class GameTests
         Play(host, "TAR");
 
         Assert.Equal(new[] { "S___ ", "_ $  ", "_ TAR" }, host.Grid());
-        Assert.Contains(host.texts, Common.strs.Contains);
+        Assert.Contains(host.texts, Common.praiseStrs.Contains);
         Assert.Equal(1, Coins());
         Assert.Equal("1", host.face.txtCoin.text);
     }
